@@ -399,14 +399,9 @@ namespace Updater
             {
                 if (Resume)
                 {
-                    while (c < UpdateList.Count)
+                    if (UpdateList[c].Filename == "Updater.exe")
                     {
-                        if (UpdateList[c].Filename == "Updater.exe")
-                        {
-                            Resume = false;
-                            //Don't break as still need to run through rest of list
-                        }
-                        c++;
+                        Resume = false;
                     }
                 }
                 else
@@ -556,7 +551,7 @@ namespace Updater
             batWriter.WriteLine("copy /Y \"" + Application.StartupPath.ToString() + "\\UpdateFiles\\Updater.exe\" \"" +
                 Application.StartupPath.ToString() + "\\Updater.exe\"");
             batWriter.WriteLine("ping -n 5 localhost > nul\n");
-            batWriter.WriteLine("start \"\" \"" + Application.StartupPath.ToString() + "\\Updater.exe\" URL Resume " + ParentProc);
+            batWriter.WriteLine("start \"\" \"" + Application.StartupPath.ToString() + "\\Updater.exe\" URL UpdateFile Resume \"" + ParentProc + "\"");
             batWriter.WriteLine("exit");
             batWriter.Close();
         }
