@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -15,7 +16,7 @@ namespace Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "site" + Guid.NewGuid().ToString("N"));
         public readonly string Program, Remote;
         public readonly int Port;
-        readonly Process mServer;
+        readonly List<Process> mStarted = new List<Process>();
 
         public Site(string project)
         {
@@ -32,7 +33,7 @@ namespace Tests
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            mServer = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "server.py") + "\" " + Port + " \"" + Remote + "\"") { UseShellExecute = false });
+            mStarted.Add(Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "server.py") + "\" " + Port + " \"" + Remote + "\"") { UseShellExecute = false }));
             for (int tries = 0; ; tries++)
             {
                 try { new TcpClient("127.0.0.1", Port).Close(); break; }
@@ -64,7 +65,8 @@ namespace Tests
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["http_proxy"] = Url;
             info.EnvironmentVariables["PATH"] = Path.Combine(Root, "stubs", "regedit") + ":" + Environment.GetEnvironmentVariable("PATH");
-            return Process.Start(info);
+            mStarted.Add(Process.Start(info));
+            return mStarted[mStarted.Count - 1];
         }
 
         public static void WaitFor(Func<bool> condition)
@@ -85,7 +87,8 @@ namespace Tests
 
         public void Dispose()
         {
-            try { mServer.Kill(); } catch (InvalidOperationException) { }
+            foreach (Process started in mStarted)
+                if (!started.HasExited) started.Kill();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
