@@ -43,5 +43,75 @@ namespace Tests
                 X.Window("ToolKit");
             }
         }
+
+        [Fact]
+        public void ANewerToolsIniReplacesTheLocalOneAndUpdateToolsFetchesItAgain()
+        {
+            using (Site site = new Site("001_minoLia"))
+            {
+                string local = Path.Combine(site.Program, "Tools", "Tools.ini"), remote = Path.Combine(site.Remote, "remote", "Tools", "Tools.ini");
+                site.Write(local, "1.0\n*Office\n" + Tool("Notes", false));
+                site.Write(remote, "1.0\n*Office\n" + Tool("Calc", false));
+                string main;
+                string toolKit = OpenToolKit(site, out main);
+
+                X.Window("Notes");
+                Assert.Equal("1.0\n*Office\n" + Tool("Notes", false), File.ReadAllText(local).Replace("\r", ""));
+
+                X.Close(toolKit);
+                Assert.True(X.Gone("ToolKit"));
+                site.Write(remote, "2.0\n*Office\n" + Tool("Calc", false));
+                X.Click(main, 1);
+                toolKit = X.Window("ToolKit");
+                X.Window("Calc");
+                Assert.Equal(File.ReadAllText(remote), File.ReadAllText(local).Replace("\r", ""));
+
+                site.Write(remote, "2.0\n*Office\n" + Tool("Ping", false));
+                X.Click(toolKit, 1);
+                X.Window("Ping");
+                Assert.Equal(File.ReadAllText(remote), File.ReadAllText(local).Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void LeftClickLaunchesAnInstalledToolOrForgetsAMissingOne()
+        {
+            using (Site site = new Site("001_minoLia"))
+            {
+                site.Write(Path.Combine(site.Remote, "remote", "Tools", "Tools.ini"), "1.0\n*Office\n" + Tool("Notes", true) + Tool("Calc", true));
+                site.Script(Path.Combine(site.Program, "Tools", "Notes", "Notes.exe"), "echo started > \"$(dirname \"$0\")/started.log\"");
+                site.Write(Path.Combine(site.Program, "Tools", "Calc", "left.txt"), "");
+                string main;
+                OpenToolKit(site, out main);
+
+                X.Click(X.Window("Notes"), 1);
+                Site.WaitFor(() => File.Exists(Path.Combine(site.Program, "Tools", "Notes", "started.log")));
+                Assert.True(File.Exists(Path.Combine(site.Program, "Tools", "Notes", "started.log")));
+
+                X.Click(X.Window("Calc"), 1);
+                X.Key(X.Window("Application not found"), "Return");
+                Assert.True(X.Gone("Application not found"));
+                Assert.False(Directory.Exists(Path.Combine(site.Program, "Tools", "Calc")));
+                Assert.Equal(Red, X.Colour(X.Window("Calc")));
+            }
+        }
+
+        [Fact]
+        public void RightClickAnsweredYesRemovesATool()
+        {
+            using (Site site = new Site("001_minoLia"))
+            {
+                site.Write(Path.Combine(site.Remote, "remote", "Tools", "Tools.ini"), "1.0\n*Office\n" + Tool("Notes", true));
+                site.Write(Path.Combine(site.Program, "Tools", "Notes", "Notes.exe"), "");
+                string main;
+                OpenToolKit(site, out main);
+
+                X.Click(X.Window("Notes"), 3);
+                X.Key(X.Window("Remove?"), "Return");
+                Assert.True(X.Gone("Remove?"));
+                Assert.False(Directory.Exists(Path.Combine(site.Program, "Tools", "Notes")));
+                Assert.Equal(Red, X.Colour(X.Window("Notes")));
+            }
+        }
     }
 }

@@ -5,6 +5,11 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Xunit;
+
+// The Updater reads the name of every process before it replaces a file; under Mono that fails for a
+// process that ends meanwhile, so no test starts processes while another runs.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
@@ -88,7 +93,7 @@ namespace Tests
         public void Dispose()
         {
             foreach (Process started in mStarted)
-                if (!started.HasExited) started.Kill();
+                if (!started.HasExited) { started.Kill(); started.WaitForExit(); }
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }

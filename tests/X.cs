@@ -17,18 +17,20 @@ namespace Tests
             return output;
         }
 
+        static string Search(string name) { return Run("xdotool", "search --name \"^" + name.Replace("?", "\\?") + "$\""); }
+
         public static string Window(string name)
         {
             string found = "";
-            Site.WaitFor(() => (found = Run("xdotool", "search --name \"^" + name + "$\"")) != "");
+            Site.WaitFor(() => (found = Search(name)) != "");
             Assert.True(found != "", "no window " + name);
             return found.Split('\n')[0];
         }
 
         public static bool Gone(string name)
         {
-            Site.WaitFor(() => Run("xdotool", "search --name \"^" + name + "$\"") == "");
-            return Run("xdotool", "search --name \"^" + name + "$\"") == "";
+            Site.WaitFor(() => Search(name) == "");
+            return Search(name) == "";
         }
 
         public static void Key(string window, string keys) { Run("xdotool", "key --window " + window + " " + keys); }
