@@ -31,10 +31,10 @@ namespace Tests
 
                 X.Window("Please wait...");
                 Assert.Equal(ini, File.ReadAllText(Path.Combine(site.Program, "Tools", "Tools.ini")));
-                Assert.Equal(Green, X.Colour(X.Window("Notes")));
-                Assert.Equal(Red, X.Colour(X.Window("Calc")));
+                X.AssertColour(Green, X.Window("Notes"));
+                X.AssertColour(Red, X.Window("Calc"));
                 X.Key(X.Window("Office"), "ctrl+Tab");
-                Assert.Equal(Red, X.Colour(X.Window("Ping")));
+                X.AssertColour(Red, X.Window("Ping"));
 
                 X.Close(toolKit);
                 Assert.True(X.Gone("ToolKit"));
@@ -92,7 +92,7 @@ namespace Tests
                 X.Key(X.Window("Application not found"), "Return");
                 Assert.True(X.Gone("Application not found"));
                 Assert.False(Directory.Exists(Path.Combine(site.Program, "Tools", "Calc")));
-                Assert.Equal(Red, X.Colour(X.Window("Calc")));
+                X.AssertColour(Red, X.Window("Calc"));
             }
         }
 
@@ -110,7 +110,7 @@ namespace Tests
                 X.Key(X.Window("Remove?"), "Return");
                 Assert.True(X.Gone("Remove?"));
                 Assert.False(Directory.Exists(Path.Combine(site.Program, "Tools", "Notes")));
-                Assert.Equal(Red, X.Colour(X.Window("Notes")));
+                X.AssertColour(Red, X.Window("Notes"));
             }
         }
     }

@@ -37,7 +37,13 @@ namespace Tests
 
         public static void Click(string window, int button) { Run("xdotool", "mousemove --window " + window + " 10 10 click " + button); }
 
-        public static string Colour(string window) { return Run("import", "-window " + window + " -format %[pixel:p{4,12}] info:"); }
+        // Waits for the window to be painted in the expected colour.
+        public static void AssertColour(string expected, string window)
+        {
+            string colour = "";
+            Site.WaitFor(() => (colour = Run("import", "-window " + window + " -format %[pixel:p{4,12}] info:")) == expected);
+            Assert.Equal(expected, colour);
+        }
 
         [StructLayout(LayoutKind.Sequential, Size = 192)]
         struct XClientMessageEvent
