@@ -38,7 +38,7 @@ namespace Tests
 
                 X.Close(toolKit);
                 Assert.True(X.Gone("ToolKit"));
-                Assert.Equal(ini.Replace(Tool("Calc", false), Tool("Calc", true)), File.ReadAllText(Path.Combine(site.Program, "Tools", "Tools.ini")).Replace("\r", ""));
+                Assert.Equal(ini.Replace(Tool("Notes", true), Tool("Notes", false)).Replace(Tool("Calc", false), Tool("Calc", true)), File.ReadAllText(Path.Combine(site.Program, "Tools", "Tools.ini")).Replace("\r", ""));
                 X.Click(main, 1);
                 X.Window("ToolKit");
             }
@@ -70,6 +70,13 @@ namespace Tests
                 X.Click(toolKit, 1);
                 X.Window("Ping");
                 Assert.Equal(File.ReadAllText(remote), File.ReadAllText(local).Replace("\r", ""));
+
+                string ini = File.ReadAllText(remote);
+                File.Delete(remote);
+                X.Click(toolKit, 1);
+                X.Close(toolKit);
+                Assert.True(X.Gone("ToolKit"));
+                Assert.Equal(ini, File.ReadAllText(local).Replace("\r", ""));
             }
         }
 

@@ -40,10 +40,15 @@ namespace Tests
             using (Site site = new Site("002_Updater"))
             {
                 site.Write(Path.Combine(site.Remote, "List.txt"),
-                    "upd*Sub\\New.txt*2.0\ncpy*Copy.txt*1.0\ndel*Old.txt*1.0\ndeldir*OldDir*1.0\nupd*Missing.txt*1.0\nregcpy*Settings.reg*1.0\n");
+                    "upd*Sub\\New.txt*2.0\ncpy*Copy.txt*0.10\ndel*Old.txt*1.0\ndeldir*OldDir*1.0\nupd*Missing.txt*1.0\nregcpy*Settings.reg*1.0\nupd*Busy.exe*1.0\n");
                 site.Write(Path.Combine(site.Remote, "Sub", "New.txt"), "new");
                 site.Write(Path.Combine(site.Remote, "Copy.txt"), "copy");
                 site.Write(Path.Combine(site.Remote, "Settings.reg"), "REGEDIT4");
+                site.Write(Path.Combine(site.Remote, "Busy.exe"), "busy");
+                site.Write(Path.Combine(site.Program, "FileVersions.ver"), "*Copy.txt*0.9.0\n");
+                site.Write(Path.Combine(site.Program, "Busy.exe"), "old");
+                File.Copy("/bin/sleep", Path.Combine(site.Folder, "Busy.exe"));
+                Process busy = Process.Start(new ProcessStartInfo(Path.Combine(site.Folder, "Busy.exe"), "60") { UseShellExecute = false });
                 site.Write(Path.Combine(site.Program, "Old.txt"), "old");
                 site.Write(Path.Combine(site.Program, "OldDir", "Inner.txt"), "old");
 
@@ -51,9 +56,12 @@ namespace Tests
 
                 Assert.Equal("new", File.ReadAllText(Path.Combine(site.Program, "Sub", "New.txt")));
                 Assert.Equal("copy", File.ReadAllText(Path.Combine(site.Program, "Copy.txt")));
+                Assert.True(busy.WaitForExit(10000));
+                Assert.Equal("busy", File.ReadAllText(Path.Combine(site.Program, "Busy.exe")));
+                Assert.Equal("REGEDIT4", File.ReadAllText(Path.Combine(site.Program, "regedit.log")).Trim());
                 Assert.False(File.Exists(Path.Combine(site.Program, "Old.txt")));
                 Assert.False(Directory.Exists(Path.Combine(site.Program, "OldDir")));
-                Assert.Equal(new[] { "*Sub\\New.txt*2.0", "*Copy.txt*1.0", "*Old.txt*1.0", "*OldDir*1.0", "*Settings.reg*1.0" },
+                Assert.Equal(new[] { "*Sub\\New.txt*2.0", "*Copy.txt*0.10", "*Old.txt*1.0", "*OldDir*1.0", "*Settings.reg*1.0", "*Busy.exe*1.0" },
                     File.ReadAllLines(Path.Combine(site.Program, "FileVersions.ver")));
                 Assert.Equal("Failed to download file: Missing.txt", File.ReadAllText(Path.Combine(site.Program, "UpdateError.log")).Trim());
             }

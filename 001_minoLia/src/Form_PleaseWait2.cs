@@ -20,7 +20,7 @@ namespace _minoLia
         void CountDown()
         {
             Thread.Sleep(10000);
-            this.Close();
+            if (IsHandleCreated) this.BeginInvoke(new MethodInvoker(Close));
         }
 
 

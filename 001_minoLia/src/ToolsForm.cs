@@ -42,10 +42,12 @@ namespace _minoLia
         {
             int TabCount;
             int ProgCount;
+            StreamWriter writer = null;
+            StreamReader reader = null;
             try
             {
-                StreamWriter writer = new StreamWriter(Application.StartupPath.ToString() + @"\Tools\" + "Tools_new.ini");
-                StreamReader reader = new StreamReader(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini");
+                writer = new StreamWriter(Application.StartupPath.ToString() + @"\Tools\" + "Tools_new.ini");
+                reader = new StreamReader(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini");
 
                 writer.WriteLine(reader.ReadLine());
                 for (TabCount = 0; TabCount < mTabs.Count(); TabCount++)
@@ -71,7 +73,8 @@ namespace _minoLia
                         {
                             writer.WriteLine(reader.ReadLine());
                             writer.WriteLine(reader.ReadLine());
-                            writer.WriteLine(reader.ReadLine());
+                            writer.WriteLine("false");
+                            reader.ReadLine();
                             writer.WriteLine(reader.ReadLine());
                         }
 
@@ -88,6 +91,8 @@ namespace _minoLia
             }
             catch
             {
+                if (reader != null) reader.Close();
+                if (writer != null) writer.Close();
                 MessageBox.Show("An error occured while writing the tools.ini file", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
@@ -108,7 +113,7 @@ namespace _minoLia
                 Directory.CreateDirectory(Application.StartupPath.ToString() + @"\Tools");
             }
 
-            if (!File.Exists(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini") || SkipToolCheck)
+            if (!File.Exists(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini"))
             {
                 GetFile(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini", "http://update.example//remote//Tools//Tools.ini", true);
             }
@@ -124,7 +129,7 @@ namespace _minoLia
                 reader1.Close();
                 reader2.Close();
 
-                if (stringReader1 == stringReader2 || stringReader2 == null)  //doesn't update version is old or internet isn't available
+                if ((stringReader1 == stringReader2 && !SkipToolCheck) || stringReader2 == null)  //doesn't update version is old or internet isn't available
                 {
                     File.Delete(Application.StartupPath.ToString() + @"\Tools\" + "Tools_new.ini");
                 }
@@ -159,7 +164,7 @@ namespace _minoLia
             TextReader reader = null;
             try
             {
-                reader = new StreamReader("Tools\\Tools.ini");
+                reader = new StreamReader(Application.StartupPath.ToString() + @"\Tools\" + "Tools.ini");
             }
             catch
             {

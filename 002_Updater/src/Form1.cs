@@ -93,7 +93,7 @@ namespace Updater
 
         private void RunUpdater(String URL, String UpdateFile, String Argument, String ParentProc)
         {
-            Thread.Sleep(100);
+            do Thread.Sleep(100); while (!IsHandleCreated);
             string tText = "";
             label_Progress.Invoke(new MethodInvoker(delegate { tText = label_Progress.Text; }));
 
@@ -302,7 +302,7 @@ namespace Updater
                 else c2 = ExistInCurrUpdates(currUpdates, avaiUpdates[c].Parameter + GetExeName(avaiUpdates[c].Filename));
                 if (c2 != -1)
                 {
-                    if (Convert.ToInt32(avaiUpdates[c].Version.Replace(".", "")) > Convert.ToInt32(currUpdates[c2].Version.Replace(".", "")))
+                    if (new Version(avaiUpdates[c].Version) > new Version(currUpdates[c2].Version))
                     {
                         UpdateList.Add(avaiUpdates[c]);
                     }
@@ -350,7 +350,7 @@ namespace Updater
                 }
                 else
                 {
-                    if (Convert.ToInt32(FileList[c2].Version.Replace(".", "")) < Convert.ToInt32(UpdateList[c].Version.Replace(".", "")))
+                    if (new Version(FileList[c2].Version) < new Version(UpdateList[c].Version))
                     {
                         FileList.RemoveAt(c2);
                         FileList.Add(UpdateList[c]);
@@ -387,7 +387,7 @@ namespace Updater
             {
                 if (Path[c] == '\\')
                 {
-                    return Path.Replace(Path.Substring(0, c), "");
+                    return Path.Substring(c);
                 }
             }
             return Path;
@@ -504,7 +504,7 @@ namespace Updater
                     {
                         Process regProcess = new Process();
                         regProcess.StartInfo.FileName = "regedit.exe";
-                        regProcess.StartInfo.Arguments = "/s \"" + UpdateList[c].Filename + "\"";
+                        regProcess.StartInfo.Arguments = "/s \"" + Application.StartupPath.ToString() + "\\UpdateFiles\\" + UpdateList[c].Filename + "\"";
                         regProcess.Start();
                         regProcess.WaitForExit();
                     }
@@ -601,16 +601,17 @@ namespace Updater
         {
             foreach (Process clsProcess in Process.GetProcesses())
             {
-                if (clsProcess.ProcessName == name)
+                if (clsProcess.ProcessName + ".exe" == Path.GetFileName(name))
                 {
                     clsProcess.Kill();
+                    clsProcess.WaitForExit();
                     return true;
                 }
 
             }
             foreach (Process clsProcess in Process.GetProcesses())
             {
-                if (clsProcess.ProcessName == name)
+                if (clsProcess.ProcessName + ".exe" == Path.GetFileName(name))
                 {
                     return false;
                 }
