@@ -21,7 +21,7 @@ namespace Tests
         [Fact]
         public void ToolsShowsTheServersToolsAndClosingRecordsTheInstalledOnes()
         {
-            using (Site site = new Site("001_minoLia"))
+            using (Site site = new Site("minoLia"))
             {
                 string ini = "1.0\n*Office\n" + Tool("Notes", true) + Tool("Calc", false) + "*Network\n" + Tool("Ping", false);
                 site.Write(Path.Combine(site.Remote, "remote", "Tools", "Tools.ini"), ini);
@@ -47,7 +47,7 @@ namespace Tests
         [Fact]
         public void ANewerToolsIniReplacesTheLocalOneAndUpdateToolsFetchesItAgain()
         {
-            using (Site site = new Site("001_minoLia"))
+            using (Site site = new Site("minoLia"))
             {
                 string local = Path.Combine(site.Program, "Tools", "Tools.ini"), remote = Path.Combine(site.Remote, "remote", "Tools", "Tools.ini");
                 site.Write(local, "1.0\n*Office\n" + Tool("Notes", false));
@@ -83,7 +83,7 @@ namespace Tests
         [Fact]
         public void LeftClickLaunchesAnInstalledToolOrForgetsAMissingOne()
         {
-            using (Site site = new Site("001_minoLia"))
+            using (Site site = new Site("minoLia"))
             {
                 site.Write(Path.Combine(site.Remote, "remote", "Tools", "Tools.ini"), "1.0\n*Office\n" + Tool("Notes", true) + Tool("Calc", true));
                 site.Script(Path.Combine(site.Program, "Tools", "Notes", "Notes.exe"), "echo started > \"$(dirname \"$0\")/started.log\"");
@@ -106,7 +106,7 @@ namespace Tests
         [Fact]
         public void RightClickAnsweredYesRemovesATool()
         {
-            using (Site site = new Site("001_minoLia"))
+            using (Site site = new Site("minoLia"))
             {
                 site.Write(Path.Combine(site.Remote, "remote", "Tools", "Tools.ini"), "1.0\n*Office\n" + Tool("Notes", true));
                 site.Write(Path.Combine(site.Program, "Tools", "Notes", "Notes.exe"), "");

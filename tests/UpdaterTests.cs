@@ -18,7 +18,7 @@ namespace Tests
         [Fact]
         public void CheckCountsNewerAndMissingEntriesThenStartsParentWithTray()
         {
-            using (Site site = new Site("002_Updater"))
+            using (Site site = new Site("Updater"))
             {
                 site.Write(Path.Combine(site.Remote, "List.txt"), "upd*A.txt*1.1\nupd*B.txt*2.0\nupd*C.txt*1.0\n");
                 site.Write(Path.Combine(site.Program, "FileVersions.ver"), "*A.txt*1.0\n*C.txt*1.0\n");
@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void UpdateAppliesEntriesRecordsThemAndLogsAMissingDownload()
         {
-            using (Site site = new Site("002_Updater"))
+            using (Site site = new Site("Updater"))
             {
                 site.Write(Path.Combine(site.Remote, "List.txt"),
                     "upd*Sub\\New.txt*2.0\ncpy*Copy.txt*0.10\ndel*Old.txt*1.0\ndeldir*OldDir*1.0\nupd*Missing.txt*1.0\nregcpy*Settings.reg*1.0\nupd*Busy.exe*1.0\n");
@@ -70,7 +70,7 @@ namespace Tests
         [Fact]
         public void SelfUpdateStopsAtTheBatchAndItsStartLineResumesTheRest()
         {
-            using (Site site = new Site("002_Updater"))
+            using (Site site = new Site("Updater"))
             {
                 site.Write(Path.Combine(site.Remote, "List.txt"), "upd*A.txt*1.0\nupd*Updater.exe*2.0\nupd*B.txt*1.0\n");
                 site.Write(Path.Combine(site.Remote, "A.txt"), "a");
