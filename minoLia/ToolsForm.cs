@@ -57,8 +57,7 @@ namespace _minoLia
                     {
                         if (File.Exists(Application.StartupPath.ToString() + @"\Tools\" + mTabs[TabCount].ProgsList[ProgCount].ButtonName + @"\" + mTabs[TabCount].ProgsList[ProgCount].ProgramPath))
                         {
-                            Program tempProg = new Program();
-                            tempProg = mTabs[TabCount].ProgsList[ProgCount];
+                            Program tempProg = mTabs[TabCount].ProgsList[ProgCount];
                             tempProg.Downloaded = true;
                             mTabs[TabCount].ProgsList.Insert(ProgCount, tempProg);
                             mTabs[TabCount].ProgsList.RemoveAt(ProgCount + 1);
@@ -244,8 +243,7 @@ namespace _minoLia
 
                             if (File.Exists(Application.StartupPath.ToString() + @"\Tools\" + mTabs[TabCount].ProgsList[ProgCount].ButtonName + @"\" + mTabs[TabCount].ProgsList[ProgCount].ProgramPath))
                             {
-                                Program tempProg = new Program();
-                                tempProg = mTabs[TabCount].ProgsList[ProgCount];
+                                Program tempProg = mTabs[TabCount].ProgsList[ProgCount];
                                 tempProg.Downloaded = true;
                                 mTabs[TabCount].ProgsList.Insert(ProgCount, tempProg);
                                 mTabs[TabCount].ProgsList.RemoveAt(ProgCount + 1);
@@ -351,8 +349,7 @@ namespace _minoLia
                         string[] files = Directory.GetFiles(Application.StartupPath.ToString() + @"\Tools\" + mTabs[TabIndex].ProgsList[ProgIndex].ButtonName, "*.*", SearchOption.AllDirectories);
                         if (files.Length > 0) //if there is a file in the folder the program should have downloaded, if not download didnt work
                         {
-                            Program tempProg = new Program();
-                            tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
+                            Program tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
                             tempProg.Downloaded = true;
                             mTabs[TabIndex].ProgsList.Insert(ProgIndex, tempProg);
                             mTabs[TabIndex].ProgsList.RemoveAt(ProgIndex + 1);
@@ -392,8 +389,7 @@ namespace _minoLia
                             Directory.Delete(Application.StartupPath.ToString() + @"\Tools\" + mTabs[TabIndex].ProgsList[ProgIndex].ButtonName, true);
                         }
 
-                        Program tempProg = new Program();
-                        tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
+                        Program tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
                         tempProg.Downloaded = false;
                         mTabs[TabIndex].ProgsList.Insert(ProgIndex, tempProg);
                         mTabs[TabIndex].ProgsList.RemoveAt(ProgIndex + 1);
@@ -416,8 +412,7 @@ namespace _minoLia
                                 Directory.Delete(Application.StartupPath.ToString() + @"\Tools\" + mTabs[TabIndex].ProgsList[ProgIndex].ButtonName, true);
                             }
 
-                            Program tempProg = new Program();
-                            tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
+                            Program tempProg = mTabs[TabIndex].ProgsList[ProgIndex];
                             tempProg.Downloaded = false;
                             mTabs[TabIndex].ProgsList.Insert(ProgIndex, tempProg);
                             mTabs[TabIndex].ProgsList.RemoveAt(ProgIndex + 1);
@@ -470,8 +465,7 @@ namespace _minoLia
 
         private string GenerateName(int TabIndex, int ProgIndex)
         {
-            string name = Convert.ToString(TabIndex) + "." + Convert.ToString(ProgIndex);
-            return name;
+            return Convert.ToString(TabIndex) + "." + Convert.ToString(ProgIndex);
         }
 
         private Point GenerateLocation(int TabIndex, int ProgIndex)
