@@ -519,16 +519,16 @@ namespace _minoLia
             if (File.Exists(Application.StartupPath.ToString() + @"\wget\bin\wget.exe"))
             {
                 // use wget.
-                Process install = new Process();
-                install.StartInfo.FileName = Application.StartupPath.ToString() + @"\wget\bin\wget.exe";
-                install.StartInfo.Arguments = "-T 5 -t 3 -O " + '"' + Destination.Replace("\"", "") + '"' + " " + '"' + Address.Replace("\"", "") + '"';
+                Process wgetProcess = new Process();
+                wgetProcess.StartInfo.FileName = Application.StartupPath.ToString() + @"\wget\bin\wget.exe";
+                wgetProcess.StartInfo.Arguments = "-T 5 -t 3 -O " + '"' + Destination.Replace("\"", "") + '"' + " " + '"' + Address.Replace("\"", "") + '"';
                 if (Hidden == true)
                 {
-                    install.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    wgetProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 }
-                install.Start();
+                wgetProcess.Start();
                 Thread.Sleep(200);
-                install.WaitForExit();
+                wgetProcess.WaitForExit();
             }
             else
             {
